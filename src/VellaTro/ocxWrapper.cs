@@ -44,7 +44,7 @@ namespace VellaTro
             try
             {
                 strUrl = strUrl.Replace("file://", "");
-                using (System.IO.BinaryReader reader = new System.IO.BinaryReader(System.IO.File.Open(strUrl, System.IO.FileMode.Open)))
+                using (System.IO.BinaryReader reader = new System.IO.BinaryReader(System.IO.File.Open(strUrl, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite)))
                 {
                     long len = reader.BaseStream.Length;
                     byte[] abData = new byte[len];

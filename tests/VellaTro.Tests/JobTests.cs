@@ -63,6 +63,19 @@ public class JobTests
     }
 
     [Fact]
+    public void ResourceIsReadWhileAnotherHoldsItOpen()
+    {
+        string path = Path.Combine(NewFolder(), "held.ozr");
+        File.WriteAllBytes(path, new byte[] { 1, 2 });
+        JSBridge bridge = new JSBridge(new OZCommandLineInfo());
+
+        using (File.OpenRead(path))
+        {
+            Assert.Equal("AQI=", bridge.getOZResource_local("file://" + path));
+        }
+    }
+
+    [Fact]
     public void ExportKeepsNamesInsideTheFolderInOrder()
     {
         string folder = NewFolder();
