@@ -47,9 +47,7 @@ namespace VellaTro
                 using (System.IO.BinaryReader reader = new System.IO.BinaryReader(System.IO.File.Open(strUrl, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite)))
                 {
                     long len = reader.BaseStream.Length;
-                    byte[] abData = new byte[len];
-                    string szBuff = System.Convert.ToBase64String(reader.ReadBytes((int)len));
-                    return szBuff;
+                    return System.Convert.ToBase64String(reader.ReadBytes((int)len));
                 }
             }
             catch (System.Exception)
